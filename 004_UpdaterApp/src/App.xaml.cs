@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace UpdaterApp
+{
+    public partial class App : Application
+    {
+    }
+}
