@@ -1,0 +1,1 @@
+-- The database of the back end: created by db/start.sh.

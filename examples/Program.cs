@@ -1,0 +1,24 @@
+using System;
+
+namespace Examples
+{
+    /// <summary>
+    /// One example a library job, chosen by the first argument.
+    /// </summary>
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            var rest = args.AsSpan(1).ToArray();
+            switch (args[0])
+            {
+                case "kml":
+                    KmlExample.Run(rest);
+                    break;
+                default:
+                    Console.Error.WriteLine("usage: kml|alarms|mapmatching|events <input> ...");
+                    break;
+            }
+        }
+    }
+}
