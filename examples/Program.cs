@@ -15,6 +15,9 @@ namespace Examples
                 case "kml":
                     KmlExample.Run(rest);
                     break;
+                case "alarms":
+                    AlarmsExample.Run(rest);
+                    break;
                 default:
                     Console.Error.WriteLine("usage: kml|alarms|mapmatching|events <input> ...");
                     break;
