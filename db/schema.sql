@@ -5,3 +5,26 @@ CREATE TABLE IF NOT EXISTS asset (
     uid text PRIMARY KEY,
     type text NOT NULL
 );
+
+-- The road network: an arc runs from its start node through its geometry points, in sequence
+-- order, to its end node; length in metres.
+CREATE TABLE IF NOT EXISTS node (
+    id bigint PRIMARY KEY,
+    latitude double precision NOT NULL,
+    longitude double precision NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS arc (
+    code bigint PRIMARY KEY,
+    start_node bigint NOT NULL REFERENCES node,
+    end_node bigint NOT NULL REFERENCES node,
+    length real NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS arc_geometry (
+    arc_code bigint NOT NULL REFERENCES arc,
+    sequence int NOT NULL,
+    latitude double precision NOT NULL,
+    longitude double precision NOT NULL,
+    PRIMARY KEY (arc_code, sequence)
+);

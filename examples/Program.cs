@@ -18,6 +18,9 @@ namespace Examples
                 case "alarms":
                     AlarmsExample.Run(rest);
                     break;
+                case "mapmatching":
+                    MapMatchingExample.Run(rest);
+                    break;
                 default:
                     Console.Error.WriteLine("usage: kml|alarms|mapmatching|events <input> ...");
                     break;

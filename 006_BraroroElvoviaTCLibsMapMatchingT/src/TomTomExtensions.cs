@@ -12,12 +12,18 @@ namespace Braroro.Elvovia.TC.Libs.MapMatching.TomTom
         /// missing DetailedSegments or Shape list throws instead of giving an empty array.
         /// </summary>
         public static SegmentResult[] ResolveTomTom(this IMapMatchingRouter matchingRouter, string json)  =>
-            Root.Deserialize(json)
+            TomTomRoot.Deserialize(json)
                 .DetailedSegments
-                .Select(segment => new SegmentResult(
-                    segment.OpenLrId,
-                    matchingRouter.Resolve(segment.Shape.Cast<IGeographyPoint>())))
+                .Select(segment => matchingRouter.ResolveTomTom(segment))
                 .ToArray();
+
+        /// <summary>
+        /// One result a shape point of the segment, in order.
+        /// </summary>
+        public static SegmentResult ResolveTomTom(this IMapMatchingRouter matchingRouter, DetailedSegment segment) =>
+            new SegmentResult(
+                segment.OpenLrId,
+                matchingRouter.Resolve(segment.Shape.Cast<IGeographyPoint>()));
     }
 
     public class SegmentResult

@@ -5,7 +5,7 @@ using Braroro.Elvovia.TC.Libs.Abstractions.SpatialReference;
 
 namespace Braroro.Elvovia.TC.Libs.MapMatching.TomTom
 {
-    public class Root
+    public class TomTomRoot
     {
         public int RouteId { get; set; }
         public string RouteName { get; set; }
@@ -28,8 +28,8 @@ namespace Braroro.Elvovia.TC.Libs.MapMatching.TomTom
         /// Parses to a JObject first, so the text "null" yields a null Root rather than throwing
         /// here. Names are matched case-insensitively, and missing fields keep their defaults.
         /// </summary>
-        public static Root Deserialize(string json) =>
-            JsonConvert.DeserializeObject<JObject>(json)?.ToObject(typeof(Root)) as Root;
+        public static TomTomRoot Deserialize(string json) =>
+            JsonConvert.DeserializeObject<JObject>(json)?.ToObject(typeof(TomTomRoot)) as TomTomRoot;
     }
 
     /// <summary>
@@ -58,5 +58,9 @@ namespace Braroro.Elvovia.TC.Libs.MapMatching.TomTom
         public long? SegmentId { get; set; }
         public int? AverageSpeed { get; set; }
         public int? SegmentLength { get; set; }
+        /// <summary>
+        /// Only a segment with shape points can be matched.
+        /// </summary>
+        public bool IsValid => Shape != null && Shape.Count > 0;
     }
 }
