@@ -21,6 +21,9 @@ namespace Examples
                 case "mapmatching":
                     MapMatchingExample.Run(rest);
                     break;
+                case "events":
+                    EventsExample.Run(rest);
+                    break;
                 default:
                     Console.Error.WriteLine("usage: kml|alarms|mapmatching|events <input> ...");
                     break;

@@ -65,13 +65,20 @@ namespace Tests
             Assert.Equal(new[] { 1u, 1u }, results[1].Shape.Select(s => s.Arc));
         }
 
-        [Fact]
-        public void NetworkLoadsFromTheDatabase()
+        /// <summary>
+        /// Arc 9101 runs east from (lat 10, lon 20) through two inner points to (10, 20.01).
+        /// </summary>
+        internal static void InsertNetwork(string connection)
         {
-            var connection = MapMatchingFactory.Instance.Resolve<IDatabaseUseConfig>().ConnectionString;
             Database.Execute(connection, "INSERT INTO node VALUES (9001, 10, 20), (9002, 10, 20.01) ON CONFLICT DO NOTHING");
             Database.Execute(connection, "INSERT INTO arc VALUES (9101, 9001, 9002, 1096) ON CONFLICT DO NOTHING");
             Database.Execute(connection, "INSERT INTO arc_geometry VALUES (9101, 2, 10.002, 20.006), (9101, 1, 10.001, 20.003) ON CONFLICT DO NOTHING");
+        }
+
+        [Fact]
+        public void NetworkLoadsFromTheDatabase()
+        {
+            InsertNetwork(MapMatchingFactory.Instance.Resolve<IDatabaseUseConfig>().ConnectionString);
 
             var arc = MapMatchingFactory.Instance.Resolve<ITopologyAgent>().SelectArcs().Single(a => a.Code == 9101);
             var statusMap = MapMatchingFactory.Instance.Resolve<IStatusMap>();

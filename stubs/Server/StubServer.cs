@@ -76,8 +76,9 @@ public static class StubServer
         {
             lock (gate)
             {
-                var codes = closed.Select(c => (string)c["EventCode"]).ToHashSet();
-                foreach (var e in events.Where(e => codes.Contains((string)e["EventCode"])))
+                // An event sent without its code closes the events of its Uuid.
+                foreach (var e in closed.SelectMany(c => events.Where(e => (string)c["EventCode"] is string code
+                    ? (string)e["EventCode"] == code : (string)e["Uuid"] == (string)c["Uuid"])))
                 {
                     e["IsActive"] = false;
                     Console.WriteLine($"Event {e["EventCode"]} closed: {e["Uuid"]}");

@@ -1,0 +1,9 @@
+namespace Braroro.Elvovia.TC.Omnia.EventsSynchronization
+{
+    public enum OperationType
+    {
+        Add,
+        Update,
+        Remove
+    }
+}
