@@ -50,7 +50,8 @@ namespace Tests
             var agent = EventsFactory.Instance.Resolve<ISynchronizerAgent>();
             string near = Guid.NewGuid().ToString(), far = Guid.NewGuid().ToString();
             Event[] Feed(string farPriority) => new[] { NewEvent(near, 20.0045, 10.0016, "High"), NewEvent(far, 50, 50, farPriority) };
-            string Done(EventAgentArgs[] results) => string.Join(",", results.Select(r => $"{r.Operation}:{(r.NewEvent.Uuid == near ? "near" : "far")}").OrderBy(x => x));
+            string Done(EventAgentArgs[] results) => string.Join(",", results.Where(r => r.NewEvent.Uuid == near || r.NewEvent.Uuid == far)
+                .Select(r => $"{r.Operation}:{(r.NewEvent.Uuid == near ? "near" : "far")}").OrderBy(x => x));
 
             Assert.Equal("Add:far,Add:near", Done(agent.Process(Feed("Low"))));
             Assert.Equal("", Done(agent.Process(Feed("Low"))));

@@ -1,4 +1,4 @@
-using Braroro.Italia.TC.GeoJson.Models;
+using Braroro.Italia.TC.Libs.GeoJson;
 using Braroro.Elvovia.TC.Libs.Abstractions.Extensions;
 using Braroro.Elvovia.TC.Omnia.WazeAdapter.Config;
 using Braroro.Elvovia.TC.Omnia.WazeAdapter.Waze.DTO;

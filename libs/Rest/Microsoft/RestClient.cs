@@ -35,6 +35,18 @@ namespace Braroro.Elvovia.TC.Libs.Rest.Microsoft
             return await http.SendAsync(message);
         }
 
+        /// <summary>
+        /// GETs endPoint as JSON; throws unless the answer is a success.
+        /// </summary>
+        public string Get(string endPoint)
+        {
+            var request = CreateRequest();
+            request.EndPoint = endPoint;
+            request.AddHeaderAccept("application/json");
+            using var response = SendAsync(request).Result;
+            return response.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
+        }
+
         private class RestRequest : IRestRequest
         {
             public string EndPoint { get; set; }
