@@ -7,6 +7,7 @@ using Braroro.Elvovia.TC.Libs.Abstractions.SpatialReference;
 using Braroro.Elvovia.TC.Libs.Mapping.AutoMapper;
 using Braroro.Elvovia.TC.Omnia.QproAdapter.Config;
 using Braroro.Elvovia.TC.Omnia.QproAdapter.Qpro.DTO;
+using Braroro.Elvovia.TC.Omnia.WazeAdapter.Waze.Mapping;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
