@@ -28,3 +28,12 @@ CREATE TABLE IF NOT EXISTS arc_geometry (
     longitude double precision NOT NULL,
     PRIMARY KEY (arc_code, sequence)
 );
+
+-- One measurement an arc and time: travel time in seconds, speed in km/h.
+CREATE TABLE IF NOT EXISTS measurement (
+    id bigserial PRIMARY KEY,
+    id_arc bigint NOT NULL,
+    time timestamp NOT NULL,
+    travel_time real NOT NULL,
+    speed real NOT NULL
+);

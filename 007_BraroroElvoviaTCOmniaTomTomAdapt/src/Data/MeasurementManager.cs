@@ -68,7 +68,7 @@ namespace Braroro.Elvovia.TC.Omnia.TomTomAdapter.Data {
             var now = Clock.Now.ToLocalTime();
             var measurements = roots.SelectMany(root => root.DetailedSegments)
                                     .Where( segment => segment.IsValid)
-                                    .SelectMany(segment => mapMatching.ResolveTomTom(segment).Results
+                                    .SelectMany(segment => mapMatching.ResolveTomTom(segment).Shape
                                                                        .Where( match => match.Arc != default)
                                                                        .GroupBy(match => match.Arc)
                                                                        .Select(match => Map(match.Key, now, segment)))
