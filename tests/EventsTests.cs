@@ -68,6 +68,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AddOrUpdateReportsRefusalsAndTerminateCloses()
+        {
+            var agent = EventsFactory.Instance.Resolve<ISynchronizerAgent>();
+            var uuid = Guid.NewGuid().ToString();
+            var refused = NewEvent(Guid.NewGuid().ToString(), 50, 50, "Low");
+            refused.Description = null;
+
+            var sent = agent.AddOrUpdate(new[] { NewEvent(uuid, 50, 50, "Low"), refused });
+            agent.Terminate(new[] { NewEvent(uuid, 50, 50, "Low") });
+
+            Assert.Equal((false, true), (sent[0].HasErrors, sent[1].HasErrors));
+            Assert.False((bool)stub.Get("events").Single(e => (string)e["EventCode"] == sent[0].NewEvent.EventCode)["IsActive"]);
+        }
+
+        [Fact]
         public void MergeFilterCopiesUserFieldsAndMissingParameters()
         {
             var filter = new MergeServerEventsInfoFilter(new JsonSerializer());

@@ -1,9 +1,11 @@
+extern alias qpro;
+
 using Braroro.Elvovia.TC.Libs.Abstractions.ServiceHosting;
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
-using QproFactory = Braroro.Elvovia.TC.Omnia.QproAdapter.DependencyFactory;
-using QproService = Braroro.Elvovia.TC.Omnia.QproAdapter.CoreService;
+using QproFactory = qpro::Braroro.Elvovia.TC.Omnia.QproAdapter.DependencyFactory;
+using QproService = qpro::Braroro.Elvovia.TC.Omnia.QproAdapter.CoreService;
 
 namespace Tests
 {

@@ -34,28 +34,18 @@ namespace Braroro.Elvovia.TC.Omnia.QproAdapter
 
         public void Stop() => timer?.Dispose();
 
-        /// <summary>
-        /// A failed tick is logged, and the next one runs all the same.
-        /// </summary>
         public void Tick()
         {
-            try
+            var occupations = agent.GetRoadOccupations();
+            var plans = agent.GetDiversionPlans();
+            var events = mapper.Map<Event[]>(occupations).Concat(mapper.Map<Event[]>(plans)).ToArray();
+            // An event is known by its "Uuid" parameter.
+            foreach (var e in events)
             {
-                var occupations = agent.GetRoadOccupations();
-                var plans = agent.GetDiversionPlans();
-                var events = mapper.Map<Event[]>(occupations).Concat(mapper.Map<Event[]>(plans)).ToArray();
-                // An event is known by its "Uuid" parameter.
-                foreach (var e in events)
-                {
-                    e.Uuid = e.Parameters.First(p => p.Key == "Uuid").Value;
-                }
-                var results = synchronizer.Process(events);
-                Logger.Info($"{occupations.Length} road occupations and {plans.Length} diversion plans synchronized: {results.Length} sent, {results.Count(r => r.HasErrors)} refused");
+                e.Uuid = e.Parameters.First(p => p.Key == "Uuid").Value;
             }
-            catch (Exception exception)
-            {
-                Logger.Error(exception);
-            }
+            var results = synchronizer.Process(events);
+            Logger.Info($"{occupations.Length} road occupations and {plans.Length} diversion plans synchronized: {results.Length} sent, {results.Count(r => r.HasErrors)} refused");
         }
     }
 }

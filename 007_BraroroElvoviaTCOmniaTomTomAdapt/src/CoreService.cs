@@ -26,18 +26,10 @@ namespace Braroro.Elvovia.TC.Omnia.TomTomAdapter {
 
         public void Stop() => timer?.Dispose();
 
-        /// <summary>
-        /// A failed tick is logged, and the next one runs all the same.
-        /// </summary>
         public void Tick() {
-            try {
-                var routes = agent.GetRoutes();
-                Logger.Info($"{routes.Length} routes read");
-                manager.Process(routes);
-            }
-            catch (Exception exception) {
-                Logger.Error(exception);
-            }
+            var routes = agent.GetRoutes();
+            Logger.Info($"{routes.Length} routes read");
+            manager.Process(routes);
         }
     }
 }

@@ -36,25 +36,15 @@ namespace Braroro.Elvovia.TC.Omnia.WazeAdapter
 
         public void Stop() => timer?.Dispose();
 
-        /// <summary>
-        /// A failed tick is logged, and the next one runs all the same.
-        /// </summary>
         public void Tick()
         {
-            try
-            {
-                var feed = agent.GetFeed();
-                Logger.Info($"Feed {feed}");
-                var alerts = (feed.Alerts ?? new List<Alert>()).Where(a => a.IsValid(config.Alert)).ToArray();
-                var jams = (feed.Jams ?? new List<Jam>()).Where(j => j.IsValid(config.Jam)).ToArray();
-                var events = mapper.Map<Event[]>(alerts).Concat(mapper.Map<Event[]>(jams)).ToArray();
-                var results = synchronizer.Process(events);
-                Logger.Info($"{alerts.Length} alerts and {jams.Length} jams synchronized: {results.Length} sent, {results.Count(r => r.HasErrors)} refused");
-            }
-            catch (Exception exception)
-            {
-                Logger.Error(exception);
-            }
+            var feed = agent.GetFeed();
+            Logger.Info($"Feed {feed}");
+            var alerts = (feed.Alerts ?? new List<Alert>()).Where(a => a.IsValid(config.Alert)).ToArray();
+            var jams = (feed.Jams ?? new List<Jam>()).Where(j => j.IsValid(config.Jam)).ToArray();
+            var events = mapper.Map<Event[]>(alerts).Concat(mapper.Map<Event[]>(jams)).ToArray();
+            var results = synchronizer.Process(events);
+            Logger.Info($"{alerts.Length} alerts and {jams.Length} jams synchronized: {results.Length} sent, {results.Count(r => r.HasErrors)} refused");
         }
     }
 }

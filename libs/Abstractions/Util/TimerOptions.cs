@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using Braroro.Elvovia.TC.Libs.Abstractions.Logging;
 
 namespace Braroro.Elvovia.TC.Libs.Abstractions.Util
 {
@@ -12,14 +13,22 @@ namespace Braroro.Elvovia.TC.Libs.Abstractions.Util
         public TimeSpan Period { get; set; } = TimeSpan.FromMinutes(1);
 
         /// <summary>
-        /// Runs tick on the timer until the returned timer is disposed; ticks never overlap.
+        /// Runs tick on the timer until the returned timer is disposed; ticks never overlap, and a
+        /// failed tick is logged while the next one runs all the same.
         /// </summary>
         public Timer Start(Action tick)
         {
             Timer timer = null;
             timer = new Timer(_ =>
             {
-                tick();
+                try
+                {
+                    tick();
+                }
+                catch (Exception exception)
+                {
+                    Logger.Error(exception);
+                }
                 timer.Change(Period, Timeout.InfiniteTimeSpan);
             });
             timer.Change(DueTime, Timeout.InfiniteTimeSpan);
