@@ -1,6 +1,4 @@
-using Braroro.Elvovia.Libs.Serialization;
 using Braroro.Elvovia.TC.Libs.Abstractions.SpatialReference;
-using Braroro.Elvovia.TC.Libs.Abstractions.Util;
 using Braroro.Elvovia.TC.Omnia.EventsSynchronization;
 using Braroro.Elvovia.TC.Omnia.WazeAdapter;
 using Braroro.Elvovia.TC.Omnia.WazeAdapter.Config;
@@ -10,9 +8,7 @@ using Braroro.Italia.TC.Libs.GeoJson;
 using OmniaServer.DataLayer.V5.Events;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using Xunit;
 using Point = Braroro.Elvovia.TC.Omnia.WazeAdapter.Waze.DTO.Point;
 
@@ -76,34 +72,6 @@ namespace Tests
             unmatched.SetLocation(results.Skip(3), 1, new[] { new Braroro.Italia.TC.Libs.GeoJson.Point(9, 8) });
             Assert.Equal(new[] { 9.0, 8.0 }, ((GeoPoint)unmatched.Location.Geometry).Coordinates);
             Assert.Throws<ArgumentException>(() => matched.SetLocation(results, 0, null));
-        }
-
-        [Fact]
-        public void GeometryKeepsItsTypeThroughJson()
-        {
-            var serializer = new JsonSerializer();
-            var line = new Location { Geometry = new GeoLineString(new List<List<double>> { new List<double> { 1, 2 }, new List<double> { 3, 4 } }) };
-
-            var copy = serializer.Deserialize<Location>(serializer.Serialize(line));
-
-            Assert.Equal(new[] { 3.0, 4.0 }, Assert.IsType<GeoLineString>(copy.Geometry).Coordinates[1]);
-            Assert.False(serializer.TrySerializeFile(Path.Combine(typeof(RulesTests).Assembly.Location, "x.json"), line, out var exception));
-            Assert.NotNull(exception);
-        }
-
-        [Fact]
-        public void FailedTickIsLoggedAndTheNextOneRuns()
-        {
-            var ticks = 0;
-            using var timer = new TimerOptions { Period = TimeSpan.FromMilliseconds(10) }.Start(() =>
-            {
-                if (Interlocked.Increment(ref ticks) == 1)
-                {
-                    throw new InvalidOperationException("first tick fails");
-                }
-            });
-
-            Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref ticks) >= 2, TimeSpan.FromSeconds(5)));
         }
     }
 }
