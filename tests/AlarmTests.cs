@@ -51,7 +51,7 @@ namespace Tests
 
             Assert.False(provider.Insert(groups));
             var posted = stub.Get("alarms").Single(a => (string)a["body"]["Alarms"][0]["GUID"] == alarm.Uid);
-            Assert.Equal("detectors/TEST-DET-1", $"{posted["type"]}/{posted["uid"]}");
+            Assert.Equal("detectors/TEST-DET-1?token=tests", $"{posted["type"]}/{posted["uid"]}?token={posted["token"]}");
             var sent = posted["body"]["Alarms"][0];
             Assert.Equal(alarm.StartTime.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'"), (string)sent["StartTime"]);
             Assert.Equal(new[] { "a:1", "b:2" }, sent["AlarmParameters"].AsArray().Select(p => $"{p["Parameter"]}:{p["ProgressId"]}"));

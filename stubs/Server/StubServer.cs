@@ -26,13 +26,13 @@ public static class StubServer
         var nextCode = 1;
         var gate = new object();
 
-        // Device alarm API: keeps and logs each body.
-        app.MapPost("/{type}/{uid}/alarms", (string type, string uid, JsonNode body) =>
+        // Device alarm API: keeps and logs each body, with the token it came with.
+        app.MapPost("/{type}/{uid}/alarms", (string type, string uid, string token, JsonNode body) =>
         {
             Console.WriteLine($"POST {type}/{uid}/alarms {body.ToJsonString()}");
             lock (gate)
             {
-                alarms.Add(new JsonObject { ["type"] = type, ["uid"] = uid, ["body"] = body });
+                alarms.Add(new JsonObject { ["type"] = type, ["uid"] = uid, ["token"] = token, ["body"] = body });
             }
             return Results.StatusCode(201);
         });

@@ -21,7 +21,7 @@ namespace Braroro.Elvovia.TC.Libs.DataLayer.Rest.Alarms
             request.EndPoint = endpoint;
             request.Method = HttpMethod.Post;
             request.AddHeaderAccept("application/xml");
-            request.AddParameter(new RestParameter("token", "123"));
+            request.AddParameter(new RestParameter("token", client.Configuration.Token));
             // The body is sent as JSON.
             request.AddStringContent(content, "application/json");
 

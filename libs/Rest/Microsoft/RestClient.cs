@@ -23,6 +23,8 @@ namespace Braroro.Elvovia.TC.Libs.Rest.Microsoft
             this.configuration = configuration ?? throw new ArgumentNullException(nameof(configuration));
         }
 
+        public RestClientConfiguration Configuration => configuration;
+
         public IRestRequest CreateRequest() => new RestRequest();
 
         public async Task<HttpResponseMessage> SendAsync(IRestRequest request)
