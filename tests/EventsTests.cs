@@ -49,7 +49,12 @@ namespace Tests
             MapMatchingTests.InsertNetwork(EventsFactory.Instance.Resolve<IDatabaseUseConfig>().ConnectionString);
             var agent = EventsFactory.Instance.Resolve<ISynchronizerAgent>();
             string near = Guid.NewGuid().ToString(), far = Guid.NewGuid().ToString();
-            Event[] Feed(string farPriority) => new[] { NewEvent(near, 20.0045, 10.0016, "High"), NewEvent(far, 50, 50, farPriority) };
+            Event[] Feed(string farPriority)
+            {
+                var feed = new[] { NewEvent(near, 20.0045, 10.0016, "High"), NewEvent(far, 50, 50, farPriority) };
+                feed[1].Source.Delegate = null;
+                return feed;
+            }
             string Done(EventAgentArgs[] results) => string.Join(",", results.Where(r => r.NewEvent.Uuid == near || r.NewEvent.Uuid == far)
                 .Select(r => $"{r.Operation}:{(r.NewEvent.Uuid == near ? "near" : "far")}").OrderBy(x => x));
 
@@ -68,17 +73,17 @@ namespace Tests
         }
 
         [Fact]
-        public void AddOrUpdateReportsRefusalsAndTerminateCloses()
+        public void AddOrUpdateSendsOnlyValidEventsOnceAndTerminateCloses()
         {
             var agent = EventsFactory.Instance.Resolve<ISynchronizerAgent>();
             var uuid = Guid.NewGuid().ToString();
-            var refused = NewEvent(Guid.NewGuid().ToString(), 50, 50, "Low");
-            refused.Description = null;
+            var invalid = NewEvent(Guid.NewGuid().ToString(), 50, 50, "Low");
+            invalid.Description = null;
 
-            var sent = agent.AddOrUpdate(new[] { NewEvent(uuid, 50, 50, "Low"), refused });
+            var sent = agent.AddOrUpdate(new[] { NewEvent(uuid, 50, 50, "Low"), invalid, NewEvent(uuid, 50, 50, "High") });
             agent.Terminate(new[] { NewEvent(uuid, 50, 50, "Low") });
 
-            Assert.Equal((false, true), (sent[0].HasErrors, sent[1].HasErrors));
+            Assert.Equal((uuid, "Low", false), (sent.Single().NewEvent.Uuid, sent[0].NewEvent.Classification.Id, sent[0].HasErrors));
             Assert.False((bool)stub.Get("events").Single(e => (string)e["EventCode"] == sent[0].NewEvent.EventCode)["IsActive"]);
         }
 

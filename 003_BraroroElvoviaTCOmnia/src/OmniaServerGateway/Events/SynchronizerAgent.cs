@@ -68,7 +68,7 @@ namespace Braroro.Elvovia.TC.Omnia.OmniaServerGateway.Events
             {
                 newEvents = filter.Filter(newEvents, serverEvents);
             }
-            var toUpdate = events.Select(x => new EventAgentArgs(x, OperationType.Add)).ToArray();
+            var toUpdate = newEvents.Select(x => new EventAgentArgs(x, OperationType.Add)).ToArray();
             var addOrUpdated = SendUpdates(toUpdate).Result;
             #endregion
             #region File save
@@ -175,9 +175,9 @@ namespace Braroro.Elvovia.TC.Omnia.OmniaServerGateway.Events
                 }
 
                 #region File save
-                // Valid feed events are written to the same path that GetServerEvents uses for the
-                // mapped server events, so the file holds whichever write came last.
-                if (!this.serializer.TrySerializeFile(this.config.ServerEventsPath, validEvents, out Exception exception))
+                // Valid feed events have their own file, apart from the server events that
+                // GetServerEvents writes at the same time.
+                if (!this.serializer.TrySerializeFile(this.config.NewEventsPath, validEvents, out Exception exception))
                 {
                     Logger.Warn(exception.Message);
                 }
@@ -376,9 +376,8 @@ namespace Braroro.Elvovia.TC.Omnia.OmniaServerGateway.Events
             // The JSON round trip gives a separate copy, so clearing the delegate below never
             // changes the event that is sent or compared.
             var cloned = this.serializer.Deserialize<OmniaServer.DataLayer.V5.Events.Event>(this.serializer.Serialize(@event));
-            // An "Unassigned" delegate and a null delegate hash the same way. A null Delegate
-            // throws here.
-            if (cloned.Source.Delegate.Equals("Unassigned"))
+            // An "Unassigned" delegate and a null delegate hash the same way.
+            if ("Unassigned".Equals(cloned.Source.Delegate))
             {
                 // Fix delegate if value is unassigned
                 cloned.Source.Delegate = null;

@@ -5,11 +5,13 @@ namespace Braroro.Elvovia.TC.Omnia.OmniaServerGateway.EventsSynchronizer.Config
     public interface ISynchronizationConfig
     {
         /// <summary>
-        /// The files where a synchronization's results and the server's events are saved.
+        /// The files where a synchronization's results, the server's events and the feed's valid
+        /// events are saved.
         /// </summary>
         string ResultEventsPath { get; }
         string ServerEventsRestPath { get; }
         string ServerEventsPath { get; }
+        string NewEventsPath { get; }
         /// <summary>
         /// Whether event locations are matched to the road network's arcs.
         /// </summary>
@@ -25,6 +27,7 @@ namespace Braroro.Elvovia.TC.Omnia.OmniaServerGateway.EventsSynchronizer.Config
         public string ResultEventsPath { get; set; }
         public string ServerEventsRestPath { get; set; }
         public string ServerEventsPath { get; set; }
+        public string NewEventsPath { get; set; }
         public bool EnableMapMapping { get; set; }
         public double MaxArcDistance { get; set; } = 30;
         public int MatchArcsLimit { get; set; } = 5;
