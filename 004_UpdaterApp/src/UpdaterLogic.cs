@@ -128,10 +128,9 @@ namespace UpdaterApp
                 {
                     try
                     {
-                        string pName = p.ProcessName.ToLower();
                         string pPath = "";
-                        try { pPath = p.MainModule.FileName.ToLower(); } catch { }
-                        return (pName.Contains("shift") || pPath.Contains("shift")) && p.Id != currentId;
+                        try { pPath = p.MainModule.FileName; } catch { }
+                        return pPath.StartsWith(exeDir, StringComparison.OrdinalIgnoreCase) && p.Id != currentId;
                     }
                     catch
                     {
@@ -160,6 +159,11 @@ namespace UpdaterApp
                     }
                 }
 
+                foreach (var p in allProcesses)
+                {
+                    p.Dispose();
+                }
+
                 // GC 実行
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
@@ -182,7 +186,8 @@ namespace UpdaterApp
 
             using (HttpClient client = new HttpClient())
             {
-                HttpResponseMessage zipResponse = await client.GetAsync(remoteZipUrl + "?nocache=" + Guid.NewGuid().ToString());
+                client.Timeout = TimeSpan.FromMinutes(10);
+                HttpResponseMessage zipResponse = await client.GetAsync(remoteZipUrl + (remoteZipUrl.Contains("?") ? "&" : "?") + "nocache=" + Guid.NewGuid().ToString(), HttpCompletionOption.ResponseHeadersRead);
                 zipResponse.EnsureSuccessStatusCode();
                 using (FileStream fs = new FileStream(zipPath, FileMode.Create, FileAccess.Write))
                 {
@@ -197,7 +202,8 @@ namespace UpdaterApp
             }
 
             // 7. 解凍
-            System.IO.Compression.ZipFile.ExtractToDirectory(zipPath, tempDir);
+            string extractDir = Path.Combine(tempDir, "files");
+            System.IO.Compression.ZipFile.ExtractToDirectory(zipPath, extractDir);
 
             // GC 実行
             GC.Collect();
@@ -205,14 +211,15 @@ namespace UpdaterApp
 
             // 8. 上書き
             string[] selfFiles = new[] { "V-Shift.exe", "V-Shift.pdb" };
-            string[] filesToCopy = Directory.GetFiles(tempDir).Where(f => !selfFiles.Contains(Path.GetFileName(f), StringComparer.OrdinalIgnoreCase)).ToArray();
+            string[] filesToCopy = Directory.GetFiles(extractDir, "*", SearchOption.AllDirectories).Where(f => !selfFiles.Contains(Path.GetFileName(f), StringComparer.OrdinalIgnoreCase)).ToArray();
 
             foreach (string sourceFile in filesToCopy)
             {
-                string fileName = Path.GetFileName(sourceFile);
+                string fileName = Path.GetRelativePath(extractDir, sourceFile);
                 string destFile = Path.Combine(exeDir, fileName);
                 try
                 {
+                    Directory.CreateDirectory(Path.GetDirectoryName(destFile));
                     File.Copy(sourceFile, destFile, true);
                 }
                 catch (Exception ex)
@@ -316,10 +323,9 @@ namespace UpdaterApp
                 {
                     try
                     {
-                        string pName = p.ProcessName.ToLower();
                         string pPath = "";
-                        try { pPath = p.MainModule.FileName.ToLower(); } catch { }
-                        return (pName.Contains("shift") || pPath.Contains("shift")) && p.Id != currentId;
+                        try { pPath = p.MainModule.FileName; } catch { }
+                        return pPath.StartsWith(exeDir, StringComparison.OrdinalIgnoreCase) && p.Id != currentId;
                     }
                     catch
                     {
@@ -348,6 +354,11 @@ namespace UpdaterApp
                     }
                 }
 
+                foreach (var p in allProcesses)
+                {
+                    p.Dispose();
+                }
+
                 // GC 実行
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
@@ -373,7 +384,7 @@ namespace UpdaterApp
             using (HttpClient client = new HttpClient())
             {
                 client.Timeout = TimeSpan.FromMinutes(10);
-                HttpResponseMessage zipResponse = await client.GetAsync(remoteZipUrl + "?nocache=" + Guid.NewGuid().ToString(), HttpCompletionOption.ResponseHeadersRead);
+                HttpResponseMessage zipResponse = await client.GetAsync(remoteZipUrl + (remoteZipUrl.Contains("?") ? "&" : "?") + "nocache=" + Guid.NewGuid().ToString(), HttpCompletionOption.ResponseHeadersRead);
                 zipResponse.EnsureSuccessStatusCode();
 
                 long? totalBytes = zipResponse.Content.Headers.ContentLength;
@@ -407,7 +418,8 @@ namespace UpdaterApp
 
             // 7. 解凍
             Report(progress, 80, "展開中...");
-            System.IO.Compression.ZipFile.ExtractToDirectory(zipPath, tempDir);
+            string extractDir = Path.Combine(tempDir, "files");
+            System.IO.Compression.ZipFile.ExtractToDirectory(zipPath, extractDir);
 
             // GC 実行
             GC.Collect();
@@ -416,17 +428,18 @@ namespace UpdaterApp
             // 8. 上書き
             Report(progress, 85, "インストール中...");
             string[] selfFiles = new[] { "V-Shift.exe", "V-Shift.pdb" };
-            string[] filesToCopy = Directory.GetFiles(tempDir).Where(f => !selfFiles.Contains(Path.GetFileName(f), StringComparer.OrdinalIgnoreCase)).ToArray();
+            string[] filesToCopy = Directory.GetFiles(extractDir, "*", SearchOption.AllDirectories).Where(f => !selfFiles.Contains(Path.GetFileName(f), StringComparer.OrdinalIgnoreCase)).ToArray();
 
             int totalFiles = filesToCopy.Length;
             int copiedFiles = 0;
 
             foreach (string sourceFile in filesToCopy)
             {
-                string fileName = Path.GetFileName(sourceFile);
+                string fileName = Path.GetRelativePath(extractDir, sourceFile);
                 string destFile = Path.Combine(exeDir, fileName);
                 try
                 {
+                    Directory.CreateDirectory(Path.GetDirectoryName(destFile));
                     File.Copy(sourceFile, destFile, true);
                     copiedFiles++;
 
