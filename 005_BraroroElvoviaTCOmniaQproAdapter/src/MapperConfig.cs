@@ -207,9 +207,10 @@ namespace Braroro.Elvovia.TC.Omnia.QproAdapter.Qpro.Mapping
 
         void AddParameter(List<Parameter> parameters, string key, string value)
         {
-            // Blank values are dropped so that a key is present only when it carries something.
-            // The list must already exist, because this method never creates it.
-            if (!string.IsNullOrWhiteSpace(value))
+            // Blank values are dropped so that a key is present only when it carries something, and
+            // a key already present is not added again. The list must already exist, because this
+            // method never creates it.
+            if (!string.IsNullOrWhiteSpace(value) && !parameters.Any(p => p.Key == key))
             {
                 parameters.Add(new Parameter { Key = key, Value = value });
             }
@@ -253,10 +254,10 @@ namespace Braroro.Elvovia.TC.Omnia.QproAdapter.Qpro.Mapping
 
         public List<List<double>> ToPoints(Geometry geometry)
         {
-            // The converter is expected to return a flat sequence that alternates X and Y, already
-            // in WGS84. An empty Rings list, or an empty first ring, throws here before any
-            // conversion happens.
-            var points = converter.ToWGS84(geometry.Wkid, geometry.Rings[0][0].ToArray()).ToList();
+            // Every vertex of the first ring is passed as X, Y; the converter is expected to return
+            // a flat sequence that alternates X and Y, already in WGS84. An empty Rings list
+            // throws here before any conversion happens.
+            var points = converter.ToWGS84(geometry.Wkid, geometry.Rings[0].SelectMany(p => p.Take(2)).ToArray()).ToList();
             var res = new List<List<double>>();
             // This takes the flat values two at a time. For example, [55.1, 25.2, 55.3, 25.4]
             // becomes [[55.1, 25.2], [55.3, 25.4]]. An odd number of values makes points[i+1]
@@ -298,7 +299,7 @@ namespace Braroro.Elvovia.TC.Omnia.QproAdapter.Qpro.Mapping
         /// ms is 2020-09-13 12:26:40 UTC.
         /// </summary>
         static DateTime? FromUnixMs(Int64? ms) =>
-            ms > 0 ? DateTimeOffset.FromUnixTimeMilliseconds(ms.Value).DateTime.ToUniversalTime()
+            ms > 0 ? DateTimeOffset.FromUnixTimeMilliseconds(ms.Value).UtcDateTime
                    : (DateTime?)null;
 
 
