@@ -36,7 +36,7 @@ namespace Tests
             {
                 RoadTypes = new[] { 1 },
                 Types = new Dictionary<string, string> { ["JAM.NO_SUBTYPE"] = "1.1.Low" },
-                MinReliability = new Dictionary<string, int> { ["JAM"] = 5 },
+                MinReliability = new Dictionary<string, int> { ["JAM.NO_SUBTYPE"] = 5 },
                 MinConfidence = new Dictionary<string, int>(),
                 FilterStreets = true,
                 IncludedStreets = new[] { "Main" }
