@@ -29,8 +29,8 @@ namespace Braroro.Elvovia.TC.Omnia.WazeAdapter
             // Every condition must hold for the alert to pass. The alert's Category must be a key
             // in config.Types; a non-empty Type alone is not enough. Reliability and confidence
             // thresholds are looked up by Category through GetOrDefault, so a category with no
-            // configured minimum falls back to that extension's default. The street check applies only when
-            // FilterStreets is set, whereas the road type must always appear in RoadTypes.
+            // configured minimum falls back to that extension's default. The street check applies
+            // only when FilterStreets is set, whereas the road type must always appear in RoadTypes.
             return !string.IsNullOrWhiteSpace(a.Uuid) &&
                 a.PubMillis != 0 &&
                 !string.IsNullOrWhiteSpace(a.Type) &&
