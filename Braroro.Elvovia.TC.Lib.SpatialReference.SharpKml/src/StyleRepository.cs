@@ -30,7 +30,7 @@ public static class StyleRepository
                 {
                     Scale = 1,
                     Icon = new SharpKmlDom.IconStyle.IconLink(new Uri(
-                        $@"http://maps.google.com/mapfiles/kml/pushpin/grn-pushpin.png")),
+                        $"{ShapesUrl}pushpin/grn-pushpin.png")),
                     Hotspot = new SharpKmlDom.Hotspot
                     {
                         X = 20,
@@ -47,7 +47,7 @@ public static class StyleRepository
                 {
                     Scale = 0.8,
                     Icon = new SharpKmlDom.IconStyle.IconLink(new Uri(
-                        $@"http://maps.google.com/mapfiles/kml/shapes/placemark_circle.png"))
+                        $"{ShapesUrl}shapes/placemark_circle.png"))
                 },
                 Label = new SharpKmlDom.LabelStyle
                 {
@@ -61,7 +61,7 @@ public static class StyleRepository
                 {
                     Scale = 1,
                     Icon = new SharpKmlDom.IconStyle.IconLink(new Uri(
-                        $@"http://maps.google.com/mapfiles/kml/shapes/bus.png"))
+                        $"{ShapesUrl}shapes/bus.png"))
                 },
                 Label = new SharpKmlDom.LabelStyle
                 {
@@ -75,7 +75,7 @@ public static class StyleRepository
                 {
                     Scale = 1,
                     Icon = new SharpKmlDom.IconStyle.IconLink(new Uri(
-                        $@"http://maps.google.com/mapfiles/kml/shapes/caution.png"))
+                        $"{ShapesUrl}shapes/caution.png"))
                 },
                 Label = new SharpKmlDom.LabelStyle
                 {
@@ -180,9 +180,9 @@ public static class StyleRepository
     /// typeof(T) formats as the full type name, so IconId.Default, PathId.Default and
     /// PolygonId.Default get distinct ids, each "&lt;full type name&gt; Default".
     /// </summary>
-    private static string GetId<T>(T icon)
+    private static string GetId<T>(T id)
     {
-        return string.Format("{0} {1}", typeof(T), icon);
+        return string.Format("{0} {1}", typeof(T), id);
     }
 
     /// <summary>
