@@ -17,8 +17,7 @@ namespace Braroro.Elvovia.TC.Libs.DataLayer.Rest.Alarms
         {
             var request = client.CreateRequest();
             // For example, "detectors" and uid "D1" give the endpoint "detectors/D1/alarms".
-            var endpoint = $"{assetType}/{assetUid}/alarms";
-            request.EndPoint = endpoint;
+            request.EndPoint = $"{assetType}/{assetUid}/alarms";
             request.Method = HttpMethod.Post;
             request.AddHeaderAccept("application/xml");
             request.AddParameter(new RestParameter("token", client.Configuration.Token));

@@ -73,18 +73,18 @@ namespace Braroro.Elvovia.TC.Libs.DataLayer.Rest.Alarms
                 var content = jsonSerializer.Serialize(dto);
 
                 // Send
-                var temp = false;
+                var sent = false;
                 // Without a uid, an endpoint type or content, nothing is sent and the group counts
                 // as failed.
                 if (!string.IsNullOrEmpty(uid) && !string.IsNullOrEmpty(assetType) && !string.IsNullOrEmpty(content))
                 {
-                    temp = command.Execute(assetType, uid, content);
+                    sent = command.Execute(assetType, uid, content);
                 }
 
                 // Only failures are written back, so one false group makes the whole result false.
-                if (!temp)
+                if (!sent)
                 {
-                    result = temp;
+                    result = sent;
                 }
             }
 
@@ -107,22 +107,22 @@ namespace Braroro.Elvovia.TC.Libs.DataLayer.Rest.Alarms
         }
 
         [SuppressMessage("Design", "CA1062", Justification = "<alarm>")]
-        public IEnumerable<Alarm> Select(AssetType type, int alarmIstanceId)
+        public IEnumerable<Alarm> Select(AssetType type, int alarmInstanceId)
         {
             return new List<Alarm>();
         }
 
-        public IEnumerable<Alarm> Select(AssetType type, string Guid)
+        public IEnumerable<Alarm> Select(AssetType type, string guid)
         {
             return new List<Alarm>();
         }
 
         public IEnumerable<Alarm> Select(
             AssetType type,
-            string Guid,
+            string guid,
             string code,
             string description,
-            DateTime endtime)
+            DateTime endTime)
         {
             return new List<Alarm>();
         }
@@ -151,7 +151,7 @@ namespace Braroro.Elvovia.TC.Libs.DataLayer.Rest.Alarms
         {
             return true;
         }
-        public IEnumerable<Alarm> AlarmGetCreateServiceRequest(AssetType type, int alarmIstanceId)
+        public IEnumerable<Alarm> AlarmGetCreateServiceRequest(AssetType type, int alarmInstanceId)
         {
             return new List<Alarm>();
         }
