@@ -13,7 +13,7 @@ namespace Braroro.Elvovia.TC.Omnia.EventsSynchronization
     public static class DependencyFactoryExtensions
     {
         /// <summary>
-        /// Adds necessary referece to omnia events synchronization to the dependency factory.
+        /// Adds necessary reference to omnia events synchronization to the dependency factory.
         /// </summary>
         /// <param name="dependencyFactory">The instance to configure.</param>
         /// <returns>The input <see cref="IDependencyFactory"/> instance.</returns>
@@ -21,7 +21,7 @@ namespace Braroro.Elvovia.TC.Omnia.EventsSynchronization
         {
             // Registers the synchronizer together with its config, event filter and parameter key
             // provider.
-            dependencyFactory.RegisterType<ISynchronizerAgent, OmniaServerGateway.Events.SynchronizerAgent>();
+            dependencyFactory.RegisterType<ISynchronizerAgent, SynchronizerAgent>();
             dependencyFactory.RegisterConfig<ISynchronizationConfig, SynchronizationConfig>();
             // Registered under a name, so resolving this filter needs the name
             // MergeServerEventsInfoFilter.

@@ -19,14 +19,14 @@ namespace Braroro.Elvovia.TC.Omnia.OmniaServerGateway.Events
         public Event[] Filter(Event[] newEvents, Event[] serverEvents)
         {
             // Server events without a Uuid are skipped; a duplicate Uuid makes ToDictionary throw.
-            var dict = serverEvents
+            var serverEventsByUuid = serverEvents
                 .Where(se => !string.IsNullOrWhiteSpace(se.Uuid))
                 .ToDictionary(e => e.Uuid);
 
             foreach (var newEvent in newEvents)
             {
                 // A null Uuid on a new event makes TryGetValue throw.
-                if (dict.TryGetValue(newEvent.Uuid, out var serverEvent))
+                if (serverEventsByUuid.TryGetValue(newEvent.Uuid, out var serverEvent))
                 {
                     // A round-trip copy through JSON, so the new event does not share object
                     // references with the server event.

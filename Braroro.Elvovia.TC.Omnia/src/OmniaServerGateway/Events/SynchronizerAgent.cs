@@ -88,7 +88,7 @@ namespace Braroro.Elvovia.TC.Omnia.OmniaServerGateway.Events
             {
                 newEvents = filter.Filter(newEvents, serverEvents);
             }
-            // Retur all events has terminated, even if it was not terminated by REST service.
+            // Return all events as terminated, even if it was not terminated by REST service.
             var eventsToTerminated = events.Select(x => new EventAgentArgs(x, OperationType.Remove)).ToArray();
             var terminated = SendTerminate(eventsToTerminated).Result;
             #endregion
@@ -294,21 +294,21 @@ namespace Braroro.Elvovia.TC.Omnia.OmniaServerGateway.Events
         {
             // A null input yields null, and invalid events are removed before duplicates are
             // checked.
-            var clearevents = events?.Where(e => e.IsValid()).ToArray();
-            if (clearevents == null || !clearevents.Any())
+            var validEvents = events?.Where(e => e.IsValid()).ToArray();
+            if (validEvents == null || !validEvents.Any())
             {
                 Logger.Info($"No valid events found: {events?.Length ?? 0} invalid events");
-                return clearevents;
+                return validEvents;
             }
             // Test for repeated Uid, sample Event test 92278c3f-8ff5-406c-aa91-bbec6e98b27a2019-09-26 12:41:13.2366568 (Subtype 3049)
-            var repeats = clearevents.GroupBy(x => x.Uuid).Where(x => x.Count() > 1).Select(x => x.Key).ToArray();
+            var repeats = validEvents.GroupBy(x => x.Uuid).Where(x => x.Count() > 1).Select(x => x.Key).ToArray();
             if (repeats.Any())
             {
                 Logger.Warn($"Found {repeats.Length} repeat Uids: {repeats.ToString(",")}. Discart repeat events");
                 // Only the first event for each repeated Uuid is kept, in feed order.
-                clearevents = clearevents.GroupBy(x => x.Uuid).Select(g => g.First()).ToArray();
+                validEvents = validEvents.GroupBy(x => x.Uuid).Select(g => g.First()).ToArray();
             }
-            return clearevents.ToArray();
+            return validEvents.ToArray();
         }
 
         async Task<EventAgentArgs[]> SendUpdates(EventAgentArgs[] events)
