@@ -113,7 +113,7 @@ namespace UpdaterApp
             if (!versionChanged && !mainMissing)
             {
                 // 最新版
-                Process.Start(new ProcessStartInfo { FileName = Path.Combine(exeDir, MainExeName), UseShellExecute = true });
+                Process.Start(new ProcessStartInfo { FileName = mainExePath, UseShellExecute = true });
                 return; // 最新版の場合は終了
             }
 
@@ -128,9 +128,9 @@ namespace UpdaterApp
                 {
                     try
                     {
-                        string pPath = "";
-                        try { pPath = p.MainModule.FileName; } catch { }
-                        return pPath.StartsWith(exeDir, StringComparison.OrdinalIgnoreCase) && p.Id != currentId;
+                        string processPath = "";
+                        try { processPath = p.MainModule.FileName; } catch { }
+                        return processPath.StartsWith(exeDir, StringComparison.OrdinalIgnoreCase) && p.Id != currentId;
                     }
                     catch
                     {
@@ -215,8 +215,8 @@ namespace UpdaterApp
 
             foreach (string sourceFile in filesToCopy)
             {
-                string fileName = Path.GetRelativePath(extractDir, sourceFile);
-                string destFile = Path.Combine(exeDir, fileName);
+                string relativePath = Path.GetRelativePath(extractDir, sourceFile);
+                string destFile = Path.Combine(exeDir, relativePath);
                 try
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(destFile));
@@ -240,7 +240,7 @@ namespace UpdaterApp
             catch { }
 
             // 完了後 Main.exe 起動
-            Process.Start(new ProcessStartInfo { FileName = Path.Combine(exeDir, MainExeName), UseShellExecute = true });
+            Process.Start(new ProcessStartInfo { FileName = mainExePath, UseShellExecute = true });
         }
 
         public static async Task UpdateAsync(IProgress<UpdateProgress> progress = null)
@@ -323,9 +323,9 @@ namespace UpdaterApp
                 {
                     try
                     {
-                        string pPath = "";
-                        try { pPath = p.MainModule.FileName; } catch { }
-                        return pPath.StartsWith(exeDir, StringComparison.OrdinalIgnoreCase) && p.Id != currentId;
+                        string processPath = "";
+                        try { processPath = p.MainModule.FileName; } catch { }
+                        return processPath.StartsWith(exeDir, StringComparison.OrdinalIgnoreCase) && p.Id != currentId;
                     }
                     catch
                     {
@@ -435,8 +435,8 @@ namespace UpdaterApp
 
             foreach (string sourceFile in filesToCopy)
             {
-                string fileName = Path.GetRelativePath(extractDir, sourceFile);
-                string destFile = Path.Combine(exeDir, fileName);
+                string relativePath = Path.GetRelativePath(extractDir, sourceFile);
+                string destFile = Path.Combine(exeDir, relativePath);
                 try
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(destFile));
