@@ -50,7 +50,7 @@ namespace Braroro.Elvovia.TC.Omnia.QproAdapter.Qpro.Mapping
                     Type = "Geometry",
                     Geometry = new GeoLineString(ToPoints(src.Geometry))
                 }))
-                .ForMember(m => m.WktGeometry, opt => opt.MapFrom(src => ToWktpPoligon(src.Geometry)))
+                .ForMember(m => m.WktGeometry, opt => opt.MapFrom(src => ToWktPolygon(src.Geometry)))
                 .ForMember(m => m.Source, opt => opt.MapFrom(src => new Source
                                                                     {
                                                                         Delegate = config.Delegate ?? "Unassigned",
@@ -92,7 +92,7 @@ namespace Braroro.Elvovia.TC.Omnia.QproAdapter.Qpro.Mapping
                     Type = "Geometry",
                     Geometry = new GeoLineString(ToPoints(src.Geometry))
                 }))
-                .ForMember(m => m.WktGeometry, opt => opt.MapFrom(src => ToWktpPoligon(src.Geometry)))
+                .ForMember(m => m.WktGeometry, opt => opt.MapFrom(src => ToWktPolygon(src.Geometry)))
                 .ForMember(m => m.Source, opt => opt.MapFrom(src => new Source
                                                                     {
                                                                         Delegate = config.Delegate ?? "Unassigned",
@@ -170,7 +170,7 @@ namespace Braroro.Elvovia.TC.Omnia.QproAdapter.Qpro.Mapping
                 AddParameter(dest.Parameters, "TdpNumber", tdpAttributes.TdpNumber);
                 AddParameter(dest.Parameters, "TdpType", tdpAttributes.TdpType);
                 AddParameter(dest.Parameters, "DataClassification", tdpAttributes.DataClassification);
-                AddParameter(dest.Parameters, "Label", tdpAttributes.Label?.ToString());
+                AddParameter(dest.Parameters, "Label", tdpAttributes.Label);
                 AddParameter(dest.Parameters, "ParentTdpNumber", tdpAttributes.ParentTdpNumber);
                 AddParameter(dest.Parameters, "GenericTdpNumber", tdpAttributes.GenericTdpNumber);
                 AddParameter(dest.Parameters, "TdpStatus", tdpAttributes.TdpStatus);
@@ -247,7 +247,7 @@ namespace Braroro.Elvovia.TC.Omnia.QproAdapter.Qpro.Mapping
             // RoId is added only when it has visible text.
             if (!string.IsNullOrWhiteSpace(src.RoId))
             {
-                parameters.Add(new Parameter("RoId", src.RoId.ToString()));
+                parameters.Add(new Parameter("RoId", src.RoId));
             }
             return parameters;
         }
@@ -269,17 +269,17 @@ namespace Braroro.Elvovia.TC.Omnia.QproAdapter.Qpro.Mapping
             return res;
         }
 
-        public string ToWktpPoligon(Geometry geometry)
+        public string ToWktPolygon(Geometry geometry)
         {
-            var rigs = new List<string>();
+            var rings = new List<string>();
             // These coordinates are written exactly as received, in the source reference given by
             // geometry.Wkid. They are not converted to WGS84 the way Location is. Every ring goes
             // into one polygon, and WKT reads the first ring as the outer boundary and any later
             // rings as holes. A ring with no points produces "()".
-            foreach (var rig in geometry.Rings)
+            foreach (var ring in geometry.Rings)
             {
                 var points = new List<string>();
-                foreach (var point in rig)
+                foreach (var point in ring)
                 {
                     // F5 with the invariant culture always uses '.' as the decimal separator and
                     // rounds to five decimals. For example, 12.3456789 and 3.1 give "12.34568
@@ -288,9 +288,9 @@ namespace Braroro.Elvovia.TC.Omnia.QproAdapter.Qpro.Mapping
                     points.Add($"{point[0].ToString("F5", CultureInfo.InvariantCulture)}"+
                                $" {point[1].ToString("F5", CultureInfo.InvariantCulture)}");
                 }
-                rigs.Add($"({string.Join(",", points)})");
+                rings.Add($"({string.Join(",", points)})");
             }
-            return $"MULTIPOLYGON (({string.Join(",", rigs)}))";
+            return $"MULTIPOLYGON (({string.Join(",", rings)}))";
         }
 
 
@@ -300,7 +300,7 @@ namespace Braroro.Elvovia.TC.Omnia.QproAdapter.Qpro.Mapping
         /// </summary>
         static DateTime? FromUnixMs(Int64? ms) =>
             ms > 0 ? DateTimeOffset.FromUnixTimeMilliseconds(ms.Value).UtcDateTime
-                   : (DateTime?)null;
+                   : null;
 
 
     }
