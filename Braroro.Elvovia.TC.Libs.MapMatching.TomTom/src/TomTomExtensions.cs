@@ -8,8 +8,8 @@ namespace Braroro.Elvovia.TC.Libs.MapMatching.TomTom
     public static class TomTomExtensions
     {
         /// <summary>
-        /// Each segment becomes one result, in the order of DetailedSegments. A null Root or a
-        /// missing DetailedSegments or Shape list throws instead of giving an empty array.
+        /// Each segment becomes one result, in the order of DetailedSegments. A null TomTomRoot or
+        /// a missing DetailedSegments or Shape list throws instead of giving an empty array.
         /// </summary>
         public static SegmentResult[] ResolveTomTom(this IMapMatchingRouter matchingRouter, string json)  =>
             TomTomRoot.Deserialize(json)

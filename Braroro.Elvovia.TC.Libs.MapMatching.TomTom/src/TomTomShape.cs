@@ -25,11 +25,12 @@ namespace Braroro.Elvovia.TC.Libs.MapMatching.TomTom
         public List<DetailedSegment> DetailedSegments { get; set; }
 
         /// <summary>
-        /// Parses to a JObject first, so the text "null" yields a null Root rather than throwing
-        /// here. Names are matched case-insensitively, and missing fields keep their defaults.
+        /// Parses to a JObject first, so the text "null" yields a null TomTomRoot rather than
+        /// throwing here. Names are matched case-insensitively, and missing fields keep their
+        /// defaults.
         /// </summary>
         public static TomTomRoot Deserialize(string json) =>
-            JsonConvert.DeserializeObject<JObject>(json)?.ToObject(typeof(TomTomRoot)) as TomTomRoot;
+            JsonConvert.DeserializeObject<JObject>(json)?.ToObject<TomTomRoot>();
     }
 
     /// <summary>
