@@ -91,7 +91,7 @@ namespace Braroro.Elvovia.TC.Omnia.TomTomAdapter.Data {
         private TomTomMeasurement Map(uint arc, DateTime now, DetailedSegment segment) {
             // The default measurement is cloned so each arc gets its own instance rather than
             // sharing the configured one.
-            var measurement = mapperResolver.Map(segment, config.DefaultMeasurement.Clone(),
+            return mapperResolver.Map(segment, config.DefaultMeasurement.Clone(),
                 (src,dest) => {
                     dest.IdArc = arc;
                     dest.Time= now;
@@ -99,7 +99,6 @@ namespace Braroro.Elvovia.TC.Omnia.TomTomAdapter.Data {
                     // missing from the length table throws KeyNotFoundException.
                     dest.TTime= arcsLength[arc] / dest.Speed * TravelTimeMultiplicator;
                 });
-            return measurement;
         }
 
     }
