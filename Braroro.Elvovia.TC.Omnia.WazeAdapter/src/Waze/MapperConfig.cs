@@ -89,6 +89,6 @@ namespace Braroro.Elvovia.TC.Omnia.WazeAdapter.Waze
         };
 
         static DateTime? FromUnixMs(long ms) =>
-            ms > 0 ? DateTimeOffset.FromUnixTimeMilliseconds(ms).UtcDateTime : (DateTime?)null;
+            ms > 0 ? DateTimeOffset.FromUnixTimeMilliseconds(ms).UtcDateTime : null;
     }
 }

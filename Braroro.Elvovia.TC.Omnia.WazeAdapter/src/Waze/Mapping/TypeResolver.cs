@@ -20,7 +20,7 @@ namespace Braroro.Elvovia.TC.Omnia.WazeAdapter.Waze.Mapping
             { 
                 throw new ArgumentException(
                     "'value' cannot be null or whitespace.", 
-                    "value"); 
+                    nameof(value)); 
             }
 
             var items = value.Split(
@@ -32,13 +32,13 @@ namespace Braroro.Elvovia.TC.Omnia.WazeAdapter.Waze.Mapping
             { 
                 throw new ArgumentException(
                     "'value' invalid Length value " + value + 
-                    " for 'Type.Subtype.Priority'", "value"); 
+                    " for 'Type.Subtype.Priority'", nameof(value)); 
             }
             if (!Int32.TryParse(items[0], out int type))
             { 
                 throw new ArgumentException(
                     "'value' invalid value " + items[0] + 
-                    " for Type.", "value"); 
+                    " for Type.", nameof(value)); 
             }
             Type = type;
 
@@ -46,7 +46,7 @@ namespace Braroro.Elvovia.TC.Omnia.WazeAdapter.Waze.Mapping
             { 
                 throw new ArgumentException(
                     "'value' invalid value " + items[1] + 
-                    " for SubType.", "value");
+                    " for SubType.", nameof(value));
             }
             SubType = subType;
             // Priority is kept as raw text and may be empty, as in "1.2.".
@@ -54,10 +54,10 @@ namespace Braroro.Elvovia.TC.Omnia.WazeAdapter.Waze.Mapping
             // A missing or non-numeric vote limit silently becomes 0 instead of throwing.
             MinThumbsUp = items.Length >= 4 && Int32.TryParse(
                 items[3], 
-                out int value1) ? value1 : 0;
+                out int minThumbsUp) ? minThumbsUp : 0;
             MaxThumbsUp = items.Length >= 5 && Int32.TryParse(
                 items[4], 
-                out int value2) ? value2: 0;
+                out int maxThumbsUp) ? maxThumbsUp: 0;
         }
     }
 }
