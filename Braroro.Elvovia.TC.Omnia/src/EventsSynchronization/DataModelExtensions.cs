@@ -22,9 +22,9 @@ namespace Braroro.Elvovia.TC.Omnia.EventsSynchronization
             {
                 throw new ArgumentException(string.Format("Invalid number or reports, expected {0} but was {1}", events.Count(), reports.Count()));
             }
-            foreach (var report in events.Zip(reports, (e, r) => new { Event = e, Report = r }))
+            foreach (var pair in events.Zip(reports, (e, r) => new { Event = e, Report = r }))
             {
-                report.Event.SetReport(report.Report);
+                pair.Event.SetReport(pair.Report);
             }
         }
 
